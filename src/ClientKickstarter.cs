@@ -34,6 +34,21 @@ public class ClientKickstarter : MonoBehaviour
 
     void Start()
     {
+        string url = Application.absoluteURL;
+        GameData.address = GetQueryParam(url, "address");
+        GameData.user_id = GetQueryParam(url, "user_id");
+        GameData.ownerId = GetQueryParam(url, "owner_id");
+        GameData.joinerId = GetQueryParam(url, "joiner_id");
+
+        if (GameData.isDev)
+        {
+            StartCoroutine(startTest());
+        }
+        else
+        {
+            StartCoroutine(CoroutineUpdateGameData());
+        }
+        StartCoroutine(CoroutineKickstarterWatcher());
     }
 
     void Update()
@@ -62,6 +77,7 @@ public class ClientKickstarter : MonoBehaviour
         GameData.port = Int32.Parse(port);
 
         GameData.DummyData(user_id);
+        NetworkManager.singleton.GetComponent<Mirror.SimpleWeb.SimpleWebTransport>().port = (ushort)GameData.port;
         NetworkManager.singleton.StartClient();
     }
 

@@ -7,12 +7,15 @@ using UnityEngine.SceneManagement;
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Loads scene 0 as the example builds it and runs its frames, 60 to a second.
+/// Starts the services' stand-in, loads scene 0 as the example builds it and runs its frames, 60 to a second.
 /// </summary>
 static class Match
 {
-    public static void Load(string page = "")
+    public static void Load(string page = "", string server = null, bool dev = false)
     {
+        Program.StartServices();
+        Environment.SetEnvironmentVariable("GAME_ADDRESS", server);
+        GameData.isDev = dev;
         NetworkServer.active = false;
         NetworkClient.isConnected = false;
         Application.absoluteURL = page;

@@ -22,14 +22,14 @@ public class PartsTests
     {
         Match.Load();
         var kickstarter = Object.FindObjectOfType<ClientKickstarter>();
+        var cover = kickstarter.transform.parent.GetComponent<ObjectMirror>().target.gameObject;
         Match.Run(0.1f);
-        Assert.True(Match.Find<Transform>("ControlsCover").gameObject.activeSelf);
-        kickstarter.loadingScreen.SetActive(false);
-        Match.Run(0.1f);
-        Assert.False(kickstarter.transform.parent.GetComponent<ObjectMirror>().target.gameObject.activeSelf);
         kickstarter.loadingScreen.SetActive(true);
         Match.Run(0.1f);
-        Assert.True(Match.Find<Transform>("ControlsCover").gameObject.activeSelf);
+        Assert.True(cover.activeSelf);
+        kickstarter.loadingScreen.SetActive(false);
+        Match.Run(0.1f);
+        Assert.False(cover.activeSelf);
     }
 
     [Fact]
