@@ -1,9 +1,19 @@
 using GameServices;
+using Mirror;
+using UnityEngine;
 
 public static class Program
 {
     public static void Main(string[] args)
     {
+    }
+
+    /// <summary>
+    /// The opponent's client joins: its player stands apart from ours, its snake across our way.
+    /// </summary>
+    public static GameObject Join()
+    {
+        return Object.Instantiate(NetworkManager.singleton.playerPrefab, new Vector3(15, -4), Quaternion.identity);
     }
 
     /// <summary>

@@ -32,6 +32,8 @@ public class SnakeController : NetworkBehaviour
 
     private void Start()
     {
+        playerType = isLocalPlayer == GameData.isMaster ? PlayerType.Master : PlayerType.Client;
+
         // Clients always subscribe to local button press events
         ButtonSet.OnUp += OnUp;
         ButtonSet.OnDown += OnDown;
@@ -53,7 +55,7 @@ public class SnakeController : NetworkBehaviour
         for(int i =0; i<startingLength; i++)
         {
             Vector3 pos = (Vector2)transform.position - startOffset - Vector2.right * i;
-            GameObject obj = Instantiate(snakePiecePrefab, pos, Quaternion.identity);
+            GameObject obj = Instantiate(snakePiecePrefab, pos, Quaternion.identity, transform);
             snakePieces.Add(obj.GetComponent<SnakePiece>());
         }            
     }
@@ -196,7 +198,7 @@ public class SnakeController : NetworkBehaviour
 
         if (queueNewPiece)
         {
-            GameObject piece = Instantiate(snakePiecePrefab, oldtailPosition, Quaternion.identity);
+            GameObject piece = Instantiate(snakePiecePrefab, oldtailPosition, Quaternion.identity, transform);
             snakePieces.Add(piece.GetComponent<SnakePiece>());
             SFXManager.instance.PlayCrunch();
             AddScore();
@@ -236,7 +238,7 @@ public class SnakeController : NetworkBehaviour
                 if (collider.transform == snakePieces[0].transform) continue;
                 Debug.Log("Crashed into " + collider.name, gameObject);
                 isDead = true;
-                NetGameManager.instance.GameOver(playerType);
+                NetGameManager.instance.GameOver(playerType == PlayerType.Master ? PlayerType.Client : PlayerType.Master);
 
                 SFXManager.instance.PlayDeath();
             }
