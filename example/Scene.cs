@@ -147,6 +147,7 @@ public static class Scene
         WaitForGameEnd waiter = Make("ResultWaiter", panel).AddComponent<WaitForGameEnd>();
         waiter.loading = new[] { Text("ResultPending", waiter.gameObject, "Settling the bet...").gameObject };
         waiter.gameEnd = new[] { Text("ResultSettled", waiter.gameObject, "Bet settled").gameObject };
+        waiter.gameEnd[0].SetActive(false);
 
         NetGameManager manager = Make("NetGameManager").AddComponent<NetGameManager>();
         manager.statusText = status;

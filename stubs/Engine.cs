@@ -261,8 +261,22 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
-        public Vector3 position;
+        Vector3 worldPosition;
         public Vector3 localScale = Vector3.one;
+
+        // Children keep their place beside the parent when it moves.
+        public Vector3 position
+        {
+            get => worldPosition;
+            set
+            {
+                foreach (Transform child in children)
+                {
+                    child.position += value - worldPosition;
+                }
+                worldPosition = value;
+            }
+        }
 
         public Transform parent
         {

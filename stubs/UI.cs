@@ -78,6 +78,18 @@ namespace TMPro
 {
     public class TMP_Text : UnityEngine.Component
     {
-        public string text = "";
+        public static System.Action<TMP_Text> changed; // host: told of every change of a text
+        string shown = "";
+
+        public string text
+        {
+            get => shown;
+            set
+            {
+                bool change = shown != value;
+                shown = value;
+                if (change) changed?.Invoke(this);
+            }
+        }
     }
 }
