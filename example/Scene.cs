@@ -136,6 +136,7 @@ public static class Scene
         GameObject dimmer = Make("Dimmer", canvas, false);
         dimmer.AddComponent<Image>().color = new Color(0, 0, 0, 0.5f);
         panel.AddComponent<PanelCasualGame>();
+        // otherPanels is a private [SerializeField], set as the inspector sets it.
         typeof(PanelCasualGame).GetField("otherPanels", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(panel.GetComponent<PanelCasualGame>(), new[] { dimmer });
         GameOverScreen gameOverScreen = screenObject.AddComponent<GameOverScreen>();
         gameOverScreen.gameOverScreen = panel;

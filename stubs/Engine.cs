@@ -453,8 +453,6 @@ namespace UnityEngine
         }
 
         public static Vector3 right => new Vector3(1, 0);
-        public static Vector3 up => new Vector3(0, 1);
-        public static Vector3 zero => new Vector3(0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
 
         public Vector3 normalized
@@ -462,7 +460,7 @@ namespace UnityEngine
             get
             {
                 float length = (float)Math.Sqrt(x * x + y * y + z * z);
-                return length > 1e-5f ? this * (1 / length) : zero;
+                return length > 1e-5f ? this * (1 / length) : new Vector3(0, 0);
             }
         }
 
@@ -505,15 +503,7 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x, y, width, height;
-
-        public Rect(float x, float y, float width, float height)
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
+        public Rect(float x, float y, float width, float height) { }
     }
 
     public static class Mathf

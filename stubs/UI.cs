@@ -79,7 +79,7 @@ namespace TMPro
     public class TMP_Text : UnityEngine.Component
     {
         public static System.Action<TMP_Text> changed; // host: told of every change of a text
-        string shown = "";
+        [UnityEngine.SerializeField] string shown = "";
 
         public string text
         {
