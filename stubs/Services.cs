@@ -16,7 +16,7 @@ namespace GameServices
 {
     public static class Services
     {
-        public static string url;
+        static string url;
         public static readonly ConcurrentDictionary<string, string> finalized = new ConcurrentDictionary<string, string>(); // address: the finalize query
         static JsonElement data;
 
