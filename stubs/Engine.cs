@@ -42,7 +42,6 @@ namespace UnityEngine
             copies[original.transform] = copy.transform;
             copy.transform.position = original.transform.position + offset;
             copy.transform.localScale = original.transform.localScale;
-            copy.GetComponent<RectTransform>().sizeDelta = original.GetComponent<RectTransform>().sizeDelta;
             foreach (Component component in original.components.Skip(1))
             {
                 copies[component] = copy.Attach((Component)Activator.CreateInstance(component.GetType()));
@@ -162,12 +161,6 @@ namespace UnityEngine
         {
             T component = Attach(new T());
             Engine.Send(component, "OnValidate");
-            if (live)
-            {
-                component.awoken = true;
-                Engine.Send(component, "Awake");
-                Engine.Send(component, "OnEnable");
-            }
             return component;
         }
 
