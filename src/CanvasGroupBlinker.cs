@@ -16,7 +16,7 @@ public class CanvasGroupBlinker : MonoBehaviour
 
     void Update()
     {
-        t += Time.deltaTime;
+        t += Time.deltaTime * speed;
 
         // Use a sinusoidal curve to change the opacity
         float curveValue = Mathf.Sin(t);

@@ -68,7 +68,7 @@ public class ClientKickstarter : MonoBehaviour
     /// </summary>
     IEnumerator startTest(int user_id = 1)
     {
-        var www = new WWW(Constants.MATCHMAKER_URL + "getGamePort?address=" + GameData.address + "&gameName=" + GAME_NAME);
+        using var www = new WWW(Constants.MATCHMAKER_URL + "getGamePort?address=" + GameData.address + "&gameName=" + GAME_NAME);
         yield return www;
 
         string port = www.text;
@@ -120,7 +120,7 @@ public class ClientKickstarter : MonoBehaviour
         // loading screen is still hidden below.
         while (reconnectAttempts < MAX_RECONNECT_ATTEMPTS)
         {
-            var www = new WWW(Constants.MATCHMAKER_URL + "getGamePort?address=" + GameData.address + "&gameName=" + GAME_NAME);
+            using var www = new WWW(Constants.MATCHMAKER_URL + "getGamePort?address=" + GameData.address + "&gameName=" + GAME_NAME);
             yield return www;
 
             if (string.IsNullOrEmpty(www.error))
@@ -139,8 +139,8 @@ public class ClientKickstarter : MonoBehaviour
 
                 // get data of owner via api
 
-                UnityWebRequest ownerDataReq = UnityWebRequest.Get(Constants.API_URL + "get_user_by_id.php?id=" + GameData.ownerId);
-                UnityWebRequest joinerDataReq = UnityWebRequest.Get(Constants.API_URL + "get_user_by_id.php?id=" + GameData.joinerId);
+                using UnityWebRequest ownerDataReq = UnityWebRequest.Get(Constants.API_URL + "get_user_by_id.php?id=" + GameData.ownerId);
+                using UnityWebRequest joinerDataReq = UnityWebRequest.Get(Constants.API_URL + "get_user_by_id.php?id=" + GameData.joinerId);
 
                 // The two requests are awaited one after the other, so the second one's time adds
                 // to the first.
@@ -251,7 +251,7 @@ public class ClientKickstarter : MonoBehaviour
     /// </summary>
     IEnumerator LoadProfileImage(string url, Image imageComponent)
     {
-        UnityWebRequest imageRequest = UnityWebRequestTexture.GetTexture(url);
+        using UnityWebRequest imageRequest = UnityWebRequestTexture.GetTexture(url);
         yield return imageRequest.SendWebRequest();
 
         if (imageRequest.result == UnityWebRequest.Result.Success)

@@ -47,6 +47,12 @@ public class NetGameManager : NetworkBehaviour
                 } else {
                      if (players.Length == 1) {
                         waitingTimer -= Time.deltaTime;
+                        if (waitingTimer <= 0) {
+                            // Nobody came in time: the session ends
+                            SetStatusText("Opponent abandoned the game");
+                            Application.Quit();
+                            return;
+                        }
                         SetStatusText("Waiting for another player...\nRemaining time: " + waitingTimer.ToString("F0") + " seconds");
                      } else {
                         SetStatusText("Opponent abandoned the game");
@@ -215,15 +221,18 @@ public class NetGameManager : NetworkBehaviour
             }
             queryString = queryString.TrimEnd('&');
 
-            var www = new WWW(Constants.VALIDATOR_URL + "finalize" + queryString);
+            using var www = new WWW(Constants.VALIDATOR_URL + "finalize" + queryString);
 
             yield return www;
             if (www.error == null)
             {
                 RpcProcessed();
+                Debug.Log("Processed game, quitting in 10 seconds...");
             }
-
-            Debug.Log("Processed game, quitting in 10 seconds...");
+            else
+            {
+                Debug.LogError("Game not processed: " + www.error + ", quitting in 10 seconds...");
+            }
             yield return new WaitForSeconds(10);
             Application.Quit();
 

@@ -22,7 +22,7 @@ public class ServerKickstarter : MonoBehaviour
 
     IEnumerator CoroutineStartServer(string address)
     {
-        var www = new WWW(Constants.MATCHMAKER_URL + "getGamePort?address=" + address + "&gameName=" + ClientKickstarter.GAME_NAME);
+        using var www = new WWW(Constants.MATCHMAKER_URL + "getGamePort?address=" + address + "&gameName=" + ClientKickstarter.GAME_NAME);
         yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
@@ -34,7 +34,7 @@ public class ServerKickstarter : MonoBehaviour
         NetworkManager.singleton.GetComponent<Mirror.SimpleWeb.SimpleWebTransport>().port = (ushort)GameData.port;
         NetworkManager.singleton.StartServer();
 
-        UnityWebRequest betReq = UnityWebRequest.Get(Constants.API_URL + "get_bet_by_address.php?address=" + address);
+        using UnityWebRequest betReq = UnityWebRequest.Get(Constants.API_URL + "get_bet_by_address.php?address=" + address);
         yield return betReq.SendWebRequest();
         if (betReq.result == UnityWebRequest.Result.Success)
         {

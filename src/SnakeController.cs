@@ -34,7 +34,8 @@ public class SnakeController : NetworkBehaviour
     {
         playerType = isLocalPlayer == GameData.isMaster ? PlayerType.Master : PlayerType.Client;
 
-        // Clients always subscribe to local button press events
+        // Only the local player subscribes to local button press events
+        if (!isLocalPlayer) return;
         ButtonSet.OnUp += OnUp;
         ButtonSet.OnDown += OnDown;
         ButtonSet.OnLeft += OnLeft;
@@ -134,7 +135,8 @@ public class SnakeController : NetworkBehaviour
 
     void ChangeDir(Vector2 newDir)
     {
-        if (curDirection == -newDir) return;//reverse not allowed
+        Vector2 lastDir = moveInputQueue.Count > 0 ? moveInputQueue[moveInputQueue.Count - 1] : curDirection;
+        if (lastDir == -newDir) return;//reverse not allowed
 
         moveInputQueue.Add(newDir);
         SFXManager.instance.PlayTurn();
@@ -200,7 +202,6 @@ public class SnakeController : NetworkBehaviour
         {
             GameObject piece = Instantiate(snakePiecePrefab, oldtailPosition, Quaternion.identity, transform);
             snakePieces.Add(piece.GetComponent<SnakePiece>());
-            SFXManager.instance.PlayCrunch();
             AddScore();
 
             queueNewPiece = false;

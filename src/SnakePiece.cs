@@ -45,7 +45,7 @@ public class SnakePiece : NetworkBehaviour
                     break;
                 }
             }
-            if(isLocalPlayer) {
+            if(GetComponentInParent<SnakeController>().isLocalPlayer) {
                 spriteRenderer.color = myColor;
             } else {
                 spriteRenderer.color = enemyColor;
@@ -70,7 +70,7 @@ public class SnakePiece : NetworkBehaviour
                 }
             }
 
-            if (isLocalPlayer) {
+            if (GetComponentInParent<SnakeController>().isLocalPlayer) {
                 spriteRenderer.color = myBodyColor;
             } else {
                 spriteRenderer.color = enemyBodyColor;                

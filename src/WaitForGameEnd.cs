@@ -17,8 +17,8 @@ public class WaitForGameEnd : MonoBehaviour
     }
 
     /// <summary>
-    /// Polls once a second, and any reply other than exactly "0" ends the wait, an empty reply from
-    /// a failed request included.
+    /// Polls once a second, and any reply other than exactly "0" ends the wait; a failed request
+    /// counts as "0".
     /// </summary>
     IEnumerator PollUntilGameEnd()
     {
@@ -28,9 +28,9 @@ public class WaitForGameEnd : MonoBehaviour
 
         while (response == "0")
         {
-            var www = new WWW(Constants.API_URL + "get_game_completed.php?address=" + GameData.address);
+            using var www = new WWW(Constants.API_URL + "get_game_completed.php?address=" + GameData.address);
             yield return www;
-            response = www.text;
+            response = www.error == null ? www.text : "0";
             yield return new WaitForSeconds(1);
         }
 

@@ -248,6 +248,12 @@ namespace UnityEngine
             }
             return found;
         }
+
+        public T GetComponentInParent<T>()
+        {
+            T found = GetComponent<T>();
+            return found != null || transform.parent == null ? found : transform.parent.GetComponentInParent<T>();
+        }
     }
 
     public class Transform : Component

@@ -61,17 +61,7 @@ namespace Mirror
     {
         public bool isServer => NetworkServer.active;
 
-        public bool isLocalPlayer
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    if (t.gameObject == NetworkClient.localPlayer) return true;
-                }
-                return false;
-            }
-        }
+        public bool isLocalPlayer => gameObject == NetworkClient.localPlayer;
     }
 
     public class ClientRpcAttribute : Attribute { }

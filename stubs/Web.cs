@@ -10,7 +10,7 @@ using UnityEngine.Networking;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         public string text;
         public string error;
@@ -24,6 +24,8 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) => Uri.EscapeDataString(s);
+
+        public void Dispose() { }
     }
 
     public static class JsonUtility
@@ -34,7 +36,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { Success, ConnectionError, ProtocolError }
 
@@ -62,6 +64,8 @@ namespace UnityEngine.Networking
             }
             return new UnityWebRequestAsyncOperation();
         }
+
+        public void Dispose() { }
     }
 
     public class UnityWebRequestAsyncOperation { }

@@ -19,6 +19,11 @@ public class PlayTests
         Assert.Equal("Opponent abandoned the game", Status);
 
         Match.Load("?address=GameA&user_id=1&owner_id=1&joiner_id=2", "GameA");
+        Match.Run(120.1f);
+        Assert.Equal("Opponent abandoned the game", Status);
+        Assert.True(Application.quit);
+
+        Match.Load("?address=GameA&user_id=1&owner_id=1&joiner_id=2", "GameA");
         Match.Run(0.5f);
         Assert.Matches(@"^Waiting for another player...\nRemaining time: 1[12]\d seconds$", Status);
         GameObject opponent = Program.Join();
@@ -65,6 +70,12 @@ public class PlayTests
         Assert.Equal(1, Match.Played("turn"));
         Assert.True(head.position.y > 11);
         Assert.Equal(head.position.x, snake.snakePieces[1].transform.position.x);
+        Input.Press(KeyCode.LeftArrow);
+        Match.Run(1 / 60f);
+        Input.Press(KeyCode.RightArrow);
+        Match.Run(0.5f);
+        Assert.Equal(-Vector2.right, snake.curDirection);
+        Assert.False(NetGameManager.instance.gameOver);
     }
 
     [Fact]
@@ -129,6 +140,20 @@ public class PlayTests
     }
 
     [Fact]
+    public void FailedFinalizeIsNotShownAsProcessed()
+    {
+        SnakeController snake = Match.Start();
+        Constants.VALIDATOR_URL = "http://localhost:1/";
+        System.IO.TextWriter stdout = System.Console.Out;
+        var log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        Match.Crash(snake);
+        System.Console.SetOut(stdout);
+        Assert.DoesNotContain("Processed game", log.ToString());
+        Assert.False(GameOverScreen.instance.leaveButton.activeSelf);
+    }
+
+    [Fact]
     public void LeaveButtonTellsThePage()
     {
         Match.Crash(Match.Start());
@@ -142,10 +167,15 @@ public class PlayTests
         SnakeController snake = Match.Start();
         Services.finalized.Clear();
         GameOverScreen.instance.Show(true);
-        Match.Run(2);
+        Match.Run(1);
         var waiter = Object.FindObjectOfType<WaitForGameEnd>();
         Assert.True(waiter.loading[0].activeSelf);
         Assert.False(waiter.gameEnd[0].activeSelf);
+        string api = Constants.API_URL;
+        Constants.API_URL = "http://localhost:1/";
+        Match.Run(1.1f);
+        Assert.False(waiter.gameEnd[0].activeSelf);
+        Constants.API_URL = api;
         Match.Crash(snake);
         Match.Run(1.1f);
         Assert.False(waiter.loading[0].activeSelf);
