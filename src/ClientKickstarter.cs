@@ -131,9 +131,7 @@ public class ClientKickstarter : MonoBehaviour
                 GameData.port = Int32.Parse(port);
 
 
-                var port1 = NetworkManager.singleton.GetComponent<Mirror.SimpleWeb.SimpleWebTransport>();
-                // Assign the variable
-                port1.port = (ushort)GameData.port;
+                NetworkManager.singleton.GetComponent<Mirror.SimpleWeb.SimpleWebTransport>().port = (ushort)GameData.port;
 
                 NetworkManager.singleton.StartClient();
 
