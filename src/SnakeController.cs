@@ -152,7 +152,7 @@ public class SnakeController : NetworkBehaviour
 
         moveTimer = movingInterval;
         Vector2 oldHeadPosition = snakePieces[0].transform.position;
-        Vector2 oldtailPosition = snakePieces[snakePieces.Count - 1].transform.position;
+        Vector2 oldTailPosition = snakePieces[snakePieces.Count - 1].transform.position;
 
         if(moveInputQueue.Count > 0)
         {
@@ -177,9 +177,8 @@ public class SnakeController : NetworkBehaviour
             snakePieces[i].direction = dir;
             snakePieces[i].isHead = false;
             snakePieces[i].transform.position = snakePieces[i - 1].transform.position;
-            snakePieces[i].transform.position = snakePieces[i].transform.position;
 
-            BendData temp = null;
+            BendData tailBend = null;
             foreach (BendData data in bends)
             {
                 if (data.position == snakePieces[i].transform.position)
@@ -187,20 +186,20 @@ public class SnakeController : NetworkBehaviour
                     snakePieces[i].direction = data.direction;
                     if (i == snakePieces.Count-1)
                     {
-                        temp = data;
+                        tailBend = data;
                     }
                     break;
                 }                
             }
-            if (temp != null)
+            if (tailBend != null)
             {
-                bends.Remove(temp);
+                bends.Remove(tailBend);
             }
         }
 
         if (queueNewPiece)
         {
-            GameObject piece = Instantiate(snakePiecePrefab, oldtailPosition, Quaternion.identity, transform);
+            GameObject piece = Instantiate(snakePiecePrefab, oldTailPosition, Quaternion.identity, transform);
             snakePieces.Add(piece.GetComponent<SnakePiece>());
             AddScore();
 
