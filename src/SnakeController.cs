@@ -4,9 +4,9 @@ using Mirror;
 
 public class SnakeController : NetworkBehaviour
 {    
-    public Vector2 startOffset = new Vector3(-10, -10);
+    public Vector2 startOffset = new Vector2(-10, -10);
     public float movingInterval = 0.2f;
-    public Vector2 curDirection = Vector3.right;
+    public Vector2 curDirection = Vector2.right;
     public List<SnakePiece> snakePieces = new List<SnakePiece>();
     public List<BendData> bends = new List<BendData>();
     public int startingLength = 3;
