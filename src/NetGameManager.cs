@@ -193,7 +193,7 @@ public class NetGameManager : NetworkBehaviour
            Debug.Log("Game Over " + winnerKey);
        }
 
-        System.Collections.IEnumerator CoroutineGameOver(string winnerKey)
+        IEnumerator CoroutineGameOver(string winnerKey)
         {
             string winnerPubkey = (winnerKey == "master") ? GameData.betData.owner : GameData.betData.joiner;
             string winnerId = (winnerKey == "master") ? GameData.betData.owner_id : GameData.betData.joiner_id;
