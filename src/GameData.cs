@@ -48,7 +48,7 @@ public static class GameData
     public static string user_id = "";
     public static string pubkey = "";
     public static int wager = 0;
-    public static bool isDev = false; // ✅ Set this based on environment
+    public static bool isDev = false; // Set this based on environment
 }
 
 /// <summary>
